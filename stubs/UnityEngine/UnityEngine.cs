@@ -249,7 +249,8 @@ namespace UnityEngine {
 
 		/// <summary>
 		/// Every GameObject built since the last load joins the scene, but for the kept-out prefabs
-		/// and their children; then every component of an active object wakes.
+		/// and their children; then every component of an active object wakes, and every enabled one
+		/// starts, as before the engine's first frame.
 		/// </summary>
 		public static void Load(params GameObject[] keptOut) {
 			scene = made.Where(g => !keptOut.Any(k => Under(g.transform, k.transform))).ToList();
@@ -258,12 +259,17 @@ namespace UnityEngine {
 			now = 0;
 			Time.timeScale = 1;
 			foreach (var b in Behaviours(scene, false)) b.Call("Awake");
+			Start();
+		}
+
+		static void Start() {
+			foreach (var b in Behaviours(scene, true).Where(b => !b.started)) { b.started = true; b.Call("Start"); }
 		}
 
 		static bool Under(Transform t, Transform root) => t == root || t.parent != null && Under(t.parent, root);
 
 		public static void Frame() {
-			foreach (var b in Behaviours(scene, true).Where(b => !b.started)) { b.started = true; b.Call("Start"); }
+			Start();
 			foreach (var b in Behaviours(scene, true)) b.Call("FixedUpdate");
 			foreach (var r in Live().Select(g => g.rigidbody).Where(r => r != null)) r.Step(Time.deltaTime);
 			foreach (var b in Behaviours(scene, true)) b.Call("Update");
