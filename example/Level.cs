@@ -58,7 +58,7 @@ public static class Level {
 			controller.bounceDamp = 0.1f;
 			controller.rotationFactor = 60f;
 			controller.jetSkiSpeed = 1000f + 200f * i;
-			controller.jetSkiReverseSpeed = 5f;
+			controller.jetSkiReverseSpeed = 250f;
 			controller.stuntPower = 500f;
 			controller.soundplaying = true;
 			manager.allJetskis[i] = jet;

@@ -45,11 +45,11 @@ public class GameManager_CS : MonoBehaviour {
 	}
 	void Update () { 
 
-		// Scenes 6 and 7 need 7 stunts and scenes 9 and 10 need 8. The coroutine starts on every
-		// frame the count sits at the target, so LevelComplete can run more than once.
+		// Scenes 6 and 7 need 7 stunts and scenes 9 and 10 need 8. The coroutine starts once, on the
+		// first frame the count sits at the target.
 		if (Application.loadedLevel == 6 || Application.loadedLevel == 7) {
 			UiController.GetComponent<UIController>().StuntCount.GetComponent<UnityEngine.UI.Text>().text = stuntCount.ToString()+"/7";
-			if (stuntCount == 7) {
+			if (stuntCount == 7 && !missionComplete) {
 				StartCoroutine ("LevelComplete");
 			}
 
@@ -57,7 +57,7 @@ public class GameManager_CS : MonoBehaviour {
 
 		if (Application.loadedLevel == 9 || Application.loadedLevel == 10) {
 			UiController.GetComponent<UIController>().StuntCount.GetComponent<UnityEngine.UI.Text>().text = stuntCount.ToString()+"/8";
-			if (stuntCount == 8) {
+			if (stuntCount == 8 && !missionComplete) {
 				StartCoroutine ("LevelComplete");
 			}
 		}
@@ -72,13 +72,15 @@ public class GameManager_CS : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Unlocks the next scene index and waits 2 seconds before swapping the in-game UI for the
-	/// complete panel and an interstitial.
+	/// Unlocks the next scene index unless a later one is already unlocked, and waits 2 seconds
+	/// before swapping the in-game UI for the complete panel and an interstitial.
 	/// </summary>
 	IEnumerator LevelComplete() {
 		missionComplete = true;
 		engineSound.GetComponent<AudioSource>().Stop ();
-		PlayerPrefs.SetInt ("LevelsUnlocked", Application.loadedLevel + 1);
+		if (Application.loadedLevel + 1 > maxUnlockedLevels) {
+			PlayerPrefs.SetInt ("LevelsUnlocked", Application.loadedLevel + 1);
+		}
 		yield return new WaitForSeconds (2f);
 		UiController.GetComponent<UIController>().levelCompletePanel.SetActive(true);
 		UiController.GetComponent<UIController> ().allowControl = false;

@@ -397,11 +397,11 @@ public class JetSki_Controller : MonoBehaviour {
 				}
 				Quaternion parkingRuleRot = Quaternion.Euler(0,0,0);
 				_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,parkingRuleRot, Time.fixedDeltaTime);
-				gameObject.rigidbody.AddForce(_transformCache.forward * -jetSkiReverseSpeed );
+				gameObject.rigidbody.AddForce(_transformCache.forward * -jetSkiReverseSpeed * Time.deltaTime );
 				// A drag of exactly 15 means terrain contact, where reverse force is ten times
 				// stronger to pull the craft free.
 				if (gameObject.rigidbody.drag == 15f) {
-					gameObject.rigidbody.AddForce(_transformCache.forward * -jetSkiReverseSpeed*10 );
+					gameObject.rigidbody.AddForce(_transformCache.forward * -jetSkiReverseSpeed*10 * Time.deltaTime );
 				}
 					
 			}
@@ -410,7 +410,7 @@ public class JetSki_Controller : MonoBehaviour {
 				// Steering needs a speed above 1.5. While reversing, the turn is reversed at a
 				// fixed 20 degrees per second with a smaller lean.
 				if (_transformCache.rigidbody.velocity.magnitude > 1.5f) {
-					if (rightController.GetAxis("Vertical") < -0.3f){
+					if (rightController.GetAxis("Vertical") < -0.3f || Input.GetKey("s")){
 						_transformCache.Rotate(0, 20f * Time.deltaTime, 0);
 						Quaternion parkingRuleRot = Quaternion.Euler(0,0,25);
 						_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,parkingRuleRot, Time.fixedDeltaTime);
@@ -423,7 +423,7 @@ public class JetSki_Controller : MonoBehaviour {
 			}
 			if(leftController.GetAxis("Horizontal") > 0.3f || Input.GetKey("d")) {
 				if (_transformCache.rigidbody.velocity.magnitude > 1.5f) {
-					if (rightController.GetAxis("Vertical") < -0.3f){
+					if (rightController.GetAxis("Vertical") < -0.3f || Input.GetKey("s")){
 						_transformCache.Rotate(0, -20f * Time.deltaTime, 0);
 						Quaternion parkingRuleRot = Quaternion.Euler(0,0,-25);
 						_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,parkingRuleRot, Time.fixedDeltaTime);

@@ -1,3 +1,4 @@
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -99,9 +100,14 @@ public class JobTests {
 		Assert.Equal(2, Manager.stuntCount);
 		Assert.Equal("2/8", ui.StuntCount.GetComponent<Text>().text);
 
+		var standard = System.Console.Out;
+		var output = new System.IO.StringWriter();
+		System.Console.SetOut(output);
 		Manager.stuntCount = 8;
-		Play(1);
-		Assert.True(Manager.missionComplete);
+		Play(110);
+		System.Console.SetOut(standard);
+		Assert.True(ui.levelCompletePanel.activeSelf);
+		Assert.Single(Regex.Matches(output.ToString(), "interstitial asked for"));
 	}
 
 	[Fact]
@@ -170,6 +176,11 @@ public class JobTests {
 		Assert.False(ui.levelCompletePanel.activeSelf);
 		Play(10);
 		AssertEndPanel(true);
+
+		PlayerPrefs.SetInt("LevelsUnlocked", 12);
+		Level.Build(4, 0);
+		Level.Touch("OnTriggerEnter", "LevelFinish");
+		Assert.Equal(12, PlayerPrefs.GetInt("LevelsUnlocked"));
 	}
 
 	[Fact]
