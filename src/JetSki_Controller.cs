@@ -191,8 +191,8 @@ public class JetSki_Controller : MonoBehaviour {
 			}
 
 			StopCoroutine("floatTween");
-				foreach (GameObject ball in GameObject.FindGameObjectsWithTag("Flag")) {
-					ball.SetActive (false);
+				foreach (GameObject flag in GameObject.FindGameObjectsWithTag("Flag")) {
+					flag.SetActive (false);
 				}
 			gameManager.GetComponent<GameManager_CS>().StartCoroutine("LevelFailed");
 		}
@@ -371,8 +371,8 @@ public class JetSki_Controller : MonoBehaviour {
 			if ((rightController.GetAxis("Vertical") > 0.3f || Input.GetKey("w")) && uiController.GetComponent<UIController>().allowControl == true) {
 					GameObject.Find("Main Camera").GetComponent<SU_CameraFollow>().followMode = SU_CameraFollow.FollowMode.SPECTATOR;
 					GameObject.Find("Main Camera").GetComponent<SU_CameraFollow>().chaseHeight = 7f;
-					Quaternion parkingRuleRot = Quaternion.Euler(-5,0,0);
-					_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,parkingRuleRot, Time.fixedDeltaTime);
+					Quaternion meshTilt = Quaternion.Euler(-5,0,0);
+					_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,meshTilt, Time.fixedDeltaTime);
 					gameObject.rigidbody.AddForce(_transformCache.forward * jetSkiSpeed * Time.deltaTime );
 					gameObject.rigidbody.AddForce (_transformCache.up * -1f);
 
@@ -395,8 +395,8 @@ public class JetSki_Controller : MonoBehaviour {
 				GameObject.Find("Main Camera").GetComponent<SU_CameraFollow>().followMode = SU_CameraFollow.FollowMode.CHASE;
 				GameObject.Find("Main Camera").GetComponent<SU_CameraFollow>().chaseHeight = 5f;
 				}
-				Quaternion parkingRuleRot = Quaternion.Euler(0,0,0);
-				_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,parkingRuleRot, Time.fixedDeltaTime);
+				Quaternion meshTilt = Quaternion.Euler(0,0,0);
+				_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,meshTilt, Time.fixedDeltaTime);
 				gameObject.rigidbody.AddForce(_transformCache.forward * -jetSkiReverseSpeed * Time.deltaTime );
 				// A drag of exactly 15 means terrain contact, where reverse force is ten times
 				// stronger to pull the craft free.
@@ -412,12 +412,12 @@ public class JetSki_Controller : MonoBehaviour {
 				if (_transformCache.rigidbody.velocity.magnitude > 1.5f) {
 					if (rightController.GetAxis("Vertical") < -0.3f || Input.GetKey("s")){
 						_transformCache.Rotate(0, 20f * Time.deltaTime, 0);
-						Quaternion parkingRuleRot = Quaternion.Euler(0,0,25);
-						_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,parkingRuleRot, Time.fixedDeltaTime);
+						Quaternion meshTilt = Quaternion.Euler(0,0,25);
+						_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,meshTilt, Time.fixedDeltaTime);
 					} else {
 						_transformCache.Rotate(0, -rotationFactor * Time.deltaTime, 0);
-						Quaternion parkingRuleRot = Quaternion.Euler(0,0,65);
-						_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,parkingRuleRot, Time.fixedDeltaTime);
+						Quaternion meshTilt = Quaternion.Euler(0,0,65);
+						_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,meshTilt, Time.fixedDeltaTime);
 					}
 				}
 			}
@@ -425,12 +425,12 @@ public class JetSki_Controller : MonoBehaviour {
 				if (_transformCache.rigidbody.velocity.magnitude > 1.5f) {
 					if (rightController.GetAxis("Vertical") < -0.3f || Input.GetKey("s")){
 						_transformCache.Rotate(0, -20f * Time.deltaTime, 0);
-						Quaternion parkingRuleRot = Quaternion.Euler(0,0,-25);
-						_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,parkingRuleRot, Time.fixedDeltaTime);
+						Quaternion meshTilt = Quaternion.Euler(0,0,-25);
+						_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,meshTilt, Time.fixedDeltaTime);
 					} else {
 						_transformCache.Rotate(0, rotationFactor * Time.deltaTime, 0);
-						Quaternion parkingRuleRot = Quaternion.Euler(0,0,-65);
-						_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,parkingRuleRot, Time.fixedDeltaTime);
+						Quaternion meshTilt = Quaternion.Euler(0,0,-65);
+						_meshTransformCache.localRotation = Quaternion.Lerp(_meshTransformCache.localRotation,meshTilt, Time.fixedDeltaTime);
 					}
 				}
 			}
