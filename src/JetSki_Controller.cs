@@ -81,8 +81,8 @@ public class JetSki_Controller : MonoBehaviour {
 				_meshTransformCache.localPosition = new Vector3 (0,-0.95f,0);
 				crash = true;
 				engineParticle.GetComponent<ParticleEmitter>().emit = false;
-				speedSplash.GetComponent<ParticleEmitter>().emit = false;
-				waterTrail.GetComponent<ParticleEmitter>().emit = false;
+				speedSplash.emit = false;
+				waterTrail.emit = false;
 				gameManager.GetComponent<GameManager_CS>().StartCoroutine("LevelFailed");
 			}
 
@@ -95,8 +95,8 @@ public class JetSki_Controller : MonoBehaviour {
 				gameObject.rigidbody.angularDrag = 1f;
 				GameObject.Find("Main Camera").GetComponent<SU_CameraFollow>().enabled = false;
 				engineParticle.GetComponent<ParticleEmitter>().emit = false;
-				speedSplash.GetComponent<ParticleEmitter>().emit = false;
-				waterTrail.GetComponent<ParticleEmitter>().emit = false;
+				speedSplash.emit = false;
+				waterTrail.emit = false;
 				StopCoroutine("floatTween");
 				gameManager.GetComponent<GameManager_CS>().StartCoroutine("LevelFailed");
 			}
@@ -124,7 +124,7 @@ public class JetSki_Controller : MonoBehaviour {
 			gameObject.transform.rotation = Quaternion.Euler(0, transform.rotation.eulerAngles.y, 0);
 			GameObject.Find("Main Camera").GetComponent<SU_CameraFollow>().followDamping = 2.75f;
 			GameObject.Find("Main Camera").GetComponent<SU_CameraFollow>().lookAtDamping = 2f;
-			gameObject.GetComponent<JetSki_Controller>().jetSkiSpeed = 1500f; 
+			jetSkiSpeed = 1500f; 
 
 		}
 
@@ -142,7 +142,7 @@ public class JetSki_Controller : MonoBehaviour {
 
 			GameObject.Find("Main Camera").GetComponent<SU_CameraFollow>().followDamping = 1f;
 			GameObject.Find("Main Camera").GetComponent<SU_CameraFollow>().lookAtDamping =10f;
-			gameObject.GetComponent<JetSki_Controller>().jetSkiSpeed = 2500f; 
+			jetSkiSpeed = 2500f; 
 			
 			
 		}
@@ -178,8 +178,8 @@ public class JetSki_Controller : MonoBehaviour {
 			gameObject.rigidbody.freezeRotation = false;
 			GameObject.Find("Main Camera").GetComponent<SU_CameraFollow>().enabled = false;
 			engineParticle.GetComponent<ParticleEmitter>().emit = false;
-			speedSplash.GetComponent<ParticleEmitter>().emit = false;
-			waterTrail.GetComponent<ParticleEmitter>().emit = false;
+			speedSplash.emit = false;
+			waterTrail.emit = false;
 
 			if (soundAllow ==false) {
 			StartCoroutine ("soundPlayBlast");
