@@ -32,13 +32,13 @@ public static class Level {
 		touch.AddComponent<Collider>();
 		var effects = new Transform[4];
 		var effectNames = new[] { "Hit", "Ring", "Splash", "Explosion" };
-		for (int i = 0; i < 4; i++) {
+		for (int i = 0; i < effects.Length; i++) {
 			effects[i] = Add(effectNames[i], prefabs, effectNames[i]).transform;
 		}
 
 		var manager = Add("GameManager").AddComponent<GameManager_CS>();
 		manager.allJetskis = new GameObject[2];
-		for (int i = 0; i < 2; i++) {
+		for (int i = 0; i < manager.allJetskis.Length; i++) {
 			var jet = Add("JetSki" + i, prefabs);
 			var body = jet.AddComponent<Rigidbody>();
 			body.freezeRotation = true;
